@@ -15,7 +15,6 @@ public class BagExtensionsTests
 
         var reader = bag.ToChannelReader();
         Assert.Equal(Items, (await reader.ReadAllAsync().ToListAsync()).Order());
-        await reader.Completion;
         Assert.Equal((5, 0), (bag.RemainingCount, bag.GottenCount));
 
         var channel = Channel.CreateUnbounded<int>();
