@@ -189,9 +189,9 @@ public static class BagChannelExtensions
             _ => Channel.CreateUnbounded<T>(new UnboundedChannelOptions { SingleWriter = true })
         };
 
-        // The writer loop runs in the background and this method returns the reader at once. If
-        // the token is already cancelled, the task never starts and the channel is never
-        // completed.
+        // The writer loop runs in the background and this method returns the reader at once. The
+        // task is not given the token, so it starts even when the token is already cancelled, and
+        // the loop then completes the channel.
         _ = Task.Run(async () =>
         {
             try
@@ -222,7 +222,7 @@ public static class BagChannelExtensions
                 // wait on the channel see the failure.
                 channel.Writer.TryComplete(ex);
             }
-        }, cancellationToken);
+        });
 
         return channel.Reader;
     }

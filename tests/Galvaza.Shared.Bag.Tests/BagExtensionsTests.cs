@@ -24,6 +24,11 @@ public class BagExtensionsTests
         Assert.Equal((5, 0), (bag.RemainingCount, bag.GottenCount));
 
         Assert.Equal(Items, (await Items.ToBagChannelReader().ReadAllAsync().ToListAsync()).Order());
+
+        // A token cancelled before the call still completes the channel, with nothing written.
+        var cancelled = bag.ToChannelReader(cancellationToken: new CancellationToken(true));
+        Assert.Empty(await cancelled.ReadAllAsync().ToListAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(5)));
+        Assert.Equal((5, 0), (bag.RemainingCount, bag.GottenCount));
     }
 
     [Fact]
